@@ -383,6 +383,15 @@ namespace SolvoLor
         public int PluginAdverCount { get; set; }
     }
 
+    public enum PluginAdverSource
+    {
+    }
+
+    public class PhoneOwnerOtherVendorsDto
+    {
+        public List<JObject> PhoneOwnerStatsDtos { get; set; }
+    }
+
     public class GetRelatedCustomerCountForAdverDto
     {
         public string RadarCode { get; set; }

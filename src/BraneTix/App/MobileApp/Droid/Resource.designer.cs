@@ -19,6 +19,45 @@ namespace BraneTix.App.MobileApp.Droid {
 		static Resource() {
 			global::Android.Runtime.ResourceIdManager.UpdateIdValues();
 		}
+
+		public partial class Drawable {
+
+			// aapt resource value: 0x7F020000
+			public const int ic_launcher = 2130837504;
+
+			static Drawable() {
+				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+			}
+
+			private Drawable() {
+			}
+		}
+
+		public partial class Id {
+
+			// aapt resource value: 0x7F050000
+			public const int SecondaryWebView = 2131034112;
+
+			static Id() {
+				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+			}
+
+			private Id() {
+			}
+		}
+
+		public partial class Layout {
+
+			// aapt resource value: 0x7F030000
+			public const int SecondaryActivity = 2130903040;
+
+			static Layout() {
+				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+			}
+
+			private Layout() {
+			}
+		}
 	}
 }
 #pragma warning restore 1591
