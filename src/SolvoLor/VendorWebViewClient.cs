@@ -142,6 +142,7 @@ namespace SolvoLor
                 try
                 {
                     var responseMessage = await client.SendAsync(requestMessage, System.Threading.CancellationToken.None);
+                    responseMessage.EnsureSuccessStatusCode();
                     var responseContent = await responseMessage.Content.ReadAsStringAsync();
                     return responseContent;
                 }
