@@ -43,24 +43,20 @@ namespace SolvoLor
                 {
                     if (key == "Url")
                     {
-                        var result = Intent.Extras.GetString(key);
-                        url = result;
+                        url = Intent.Extras.GetString(key);
                     }
 
                     if (key == "VendorId")
                     {
-                        var vendorIdSent = Intent.Extras.GetString(key);
-                        vendorId = vendorIdSent;
+                        vendorId = Intent.Extras.GetString(key);
                     }
                     if (key == "access_token")
                     {
-                        var access_token = Intent.Extras.GetString(key);
-                        branetixToken = access_token;
+                        branetixToken = Intent.Extras.GetString(key);
                     }
                     if (key == "adverId")
                     {
-                        var advId = Intent.Extras.GetString(key);
-                        adverId = advId;
+                        adverId = Intent.Extras.GetString(key);
                     }
                 }
             }
@@ -121,14 +117,9 @@ namespace SolvoLor
 
                 await Task.WhenAll(divarAdverPageContentTask, divarComponentContentTask, getDivarVendorsConfigTask);
 
-                var divarAdverPageContentAwaited = await divarAdverPageContentTask;
-                divarAdverPageContent = divarAdverPageContentAwaited;
-
-                var divarComponentContentAwaited = await divarComponentContentTask;
-                divarComponentContent = divarComponentContentAwaited;
-
-                var getDivarVendorsConfigAwaited = await getDivarVendorsConfigTask;
-                divarVendorsConfig = getDivarVendorsConfigAwaited;
+                divarAdverPageContent = await divarAdverPageContentTask;
+                divarComponentContent = await divarComponentContentTask;
+                divarVendorsConfig = await getDivarVendorsConfigTask;
             }
 
             try
